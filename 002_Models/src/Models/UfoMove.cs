@@ -1,0 +1,33 @@
+using UnityEngine;
+
+namespace Models
+{
+	public class UfoMove : UfoFeature
+	{
+		private const float max = 1; // top
+		private const float min = 0.11f; // bot
+
+		private UfoMoveProperty property {
+			get { return (UfoMoveProperty)base.property; }
+		}
+
+		public override void Update()
+		{
+			if (ufo.camMain == null || ufo.status != IngameManager.Status.Playing)
+				return;
+
+			Vector3 pos = ufo.camMain.WorldToViewportPoint(transform.position);
+			// Falls the full 0.89 of the screen height in 1 / timeToEnd seconds, then stops at the
+			// bottom clamp.
+			pos.y -= 0.89f * property.timeToEnd * Time.deltaTime;	// 0.89f = max - min
+			pos.y = Mathf.Clamp(pos.y, min, max);
+			transform.position = ufo.camMain.ViewportToWorldPoint(pos);
+
+		}
+
+		public override void Destroy()
+		{
+			Destroy(this);
+		}
+	}
+}
