@@ -1,6 +1,5 @@
 using UnityEngine;
 using Plugins.Json;
-using TouchScript.Hit;
 
 /// <summary>
 /// Inspector helper: setting read during play loads the table into data for viewing, then clears

@@ -265,7 +265,7 @@ public class NormalIngameGUIManager : IngameGUIManager
 		if (NormalIngameManager.instance.stage == 9) {
 			KUIButtonManager.DisableAllButton();
 			var videoPath = Application.streamingAssetsPath + "/Video/Ending.mp4";
-			Plugins.UnityVideo.Play (videoPath, false, Plugins.UnityVideo.InterfaceOrientation.LandscapeRight, () => {
+			Plugins.UnityVideo.Play (videoPath, false, Plugins.UnityVideo.InterfaceOrientation.InterfaceOrientationLandscape, () => {
 				if (tranUsing.ContainsKey(TranKey.IngameUnlock)) {
 					KUIButtonManager.EnableAllButtonUnder(tranUsing[TranKey.IngameUnlock]);
 				} else {

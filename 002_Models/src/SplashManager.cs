@@ -108,16 +108,16 @@ public class SplashManager : MonoBehaviour
         // Load runs 1 s later through Invoke, which finds the method by name, so renaming Load
         // breaks this.
         UnityVideo.Play(path,
-                        true, UnityVideo.InterfaceOrientation.LandscapeLeft, () =>
+                        true, UnityVideo.InterfaceOrientation.InterfaceOrientationLandscape, () =>
                                                                   {
                                                                       UnityAdmob.Init("YOUR_ADMOB_AD_UNIT_ID",
-                                                                                      UnityAdmob.AdmobOrientation.Portrait,
+                                                                                      UnityAdmob.AdmobOrientation.AdmobOrientationPortrait,
                                                                                       UnityAdmob.
                                                                                           AdmobVerticalAlignment.
-                                                                                          Top,
+                                                                                          AdmobVerticalAlignmentTop,
                                                                                       UnityAdmob.
                                                                                           AdmobHorizontalAlignment.
-                                                                                          Center);
+                                                                                          AdmobHorizontalAlignmentCenter);
 
                                                                       // for video ad
                                                                       AdColony.Configure("1.0", "YOUR_ADCOLONY_APP_ID", new []{"YOUR_ADCOLONY_ZONE_ID"});

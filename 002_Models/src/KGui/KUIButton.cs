@@ -13,6 +13,7 @@ namespace KGui
 		{
 			Normal = 0,
 			Highlighted = 1,
+			Pressed = 1,
 			Disabled = 2,
 			Hidden = 3
 		}

@@ -28,7 +28,7 @@ namespace SelectMenu
 		/// Eases from one scale and local position to another over about 0.2 s in 0.02 s steps,
 		/// then snaps to the exact end values and runs callback, if one is given.
 		/// </summary>
-		protected IEnumerator ScaleAndMove(Transform tran, Vector3 fromScale, Vector3 fromLocPos, Vector3 toScale, Vector3 toLocPos, System.Action callback) {
+		protected IEnumerator ScaleAndMove(Transform tran, Vector3 fromScale, Vector3 fromLocPos, Vector3 toScale, Vector3 toLocPos, System.Action callback = null) {
 			const float SCALING_TIME = 0.2f;
 			const float STEP_TIME = 0.02f;
 			Vector3 scaleDiff = toScale - fromScale;

@@ -7,11 +7,15 @@ namespace SkillGroup {
 		/// </summary>
 		public enum Type {
 			Empty = 0,
+			None = 0,
 			ShootSkill = 1,
 			HoldSkill = 2,
+			Holding = 2,
 			MachineGun = 5,
 			Sticker = 10,
-			FlashLight = 18
+			FlashLight = 18,
+			Speed = 28,
+			NoDuplicates = 28
 		}
 		protected Type _type;
 		public Type type {

@@ -7,7 +7,7 @@ namespace Plugins.Json
         /// <summary>
         /// Extends every type, so any value can call this.
         /// </summary>
-        public static string SerializeObject<T>(this T toSerialize, bool indent=false)
+        public static string SerializeObject<T>(this T toSerialize, bool indent=false, bool includeTypename=false)
         {
             StringBuilder sb = new StringBuilder();
             LitJson.JsonWriter jw = new LitJson.JsonWriter(sb);
