@@ -2,12 +2,13 @@ using UnityEngine;
 
 public class MouseShooter : Shooter {
 	/// <summary>
-	/// Replaces itself with a TouchShooter that keeps the same hit receiver, so the mouse path
+	/// Replaces itself with a TouchShooter that keeps the same hit and touch listeners, so the mouse path
 	/// below does not run once Start has run.
 	/// </summary>
 	void Start () {
 		var shooter = this.gameObject.AddComponent<TouchShooter>();
 		shooter.hitReceiver = this.hitReceiver;
+		shooter.TouchScreenPosition = this.TouchScreenPosition;
 		Destroy(this);
 	}
 

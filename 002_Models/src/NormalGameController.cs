@@ -62,9 +62,9 @@ public class NormalGameController : GameController {
 	}
 
 	public override void StatusChange(IngameManager.Status fromStatus, IngameManager.Status toStatus) {
-		// The XOR gives a single status only when the two statuses share no bits; which
-		// transitions match depends on how the Status values are assigned.
-		switch (fromStatus ^ toStatus) {
+		// Each case runs when its status is left: Ready sets the lives, and ToBeEnd (left once the
+		// GUI has paid the coins) saves the best wave and turns to Win or Lose.
+		switch (fromStatus) {
 			case IngameManager.Status.Ready: {
 				life = lifeMax;
 				break;

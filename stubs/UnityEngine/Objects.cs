@@ -62,8 +62,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeFlag = true, inScene, dontDestroyOnLoad;
-        public int layer;
-        public string tag = "Untagged";
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
         public Transform transform { get; private set; }
 
         public GameObject() : this("New Game Object") { }
@@ -155,7 +155,6 @@ namespace UnityEngine
             return l.ToArray();
         }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Engine.Cast<T>(GetComponentsInChildren(typeof(T), includeInactive)); }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -193,8 +192,7 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) { return gameObject.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return gameObject.GetComponentsInChildren(type, includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 
         public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }

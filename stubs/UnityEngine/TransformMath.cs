@@ -234,7 +234,7 @@ namespace UnityEngine
             double d = radians * 180.0 / Math.PI % 360.0;
             if (d < 0) d += 360.0;
             float f = (float)d;
-            return f >= 360f ? 0f : f;
+            return f >= 360f || f == 0f ? 0f : f;
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
