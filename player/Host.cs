@@ -20,15 +20,20 @@ public static class Host
     public static void Start(string dataDir, string firstScene = SceneManager.Names.Splash)
     {
         if (WebServices == null && Environment.GetEnvironmentVariable("GAME_WEB_SERVICES") == null)
-        {
-            WebServices = global::WebServices.WebServicesServer.Start(0);
-            Environment.SetEnvironmentVariable("GAME_WEB_SERVICES", "http://127.0.0.1:" + WebServices.Port);
-        }
+            StartWebServices();
         EngineHost.Reset(dataDir);
         EngineHost.SetScreen(Width, Height);
         EngineHost.SceneBuilder = Scenes.Build;
         Application.LoadLevel(firstScene);
         Frame();
+    }
+
+    /// <summary>Starts a new web-services stand-in on a free port and points the game's web requests at it.</summary>
+    public static void StartWebServices()
+    {
+        if (WebServices != null) WebServices.Stop();
+        WebServices = global::WebServices.WebServicesServer.Start(0);
+        Environment.SetEnvironmentVariable("GAME_WEB_SERVICES", WebServices.BaseUrl);
     }
 
     public static void Frame()
