@@ -20,6 +20,10 @@ static class Play
         com.pelsalix.unityadmob.Main.Initialized = com.pelsalix.unityadmob.Main.Shown = false;
         com.pelsalix.unityiap.Main.PayNextPurchases = false;
         Facebook.FB.PostedFeeds.Clear();
+        AdColony.OnVideoStarted = null;
+        AdColony.OnVideoFinished = null;
+        AdColony.OnV4VCResult = null;
+        AdColony.OnAdAvailabilityChange = null;
         Host.Start(dir, scene);
         return dir;
     }

@@ -1,0 +1,192 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using IngameStatus = IngameManager.Status;
+using KGui;
+using Plugins.Scoreoid;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Jobs 1, 6, 12, 14, 15, 16: the leaderboard, store, ads, Facebook and analytics as the game reaches them.</summary>
+public class ServicesTests
+{
+    [Fact]
+    public void ANewDeviceIsCreatedOnTheLeaderboardThenLookedUpAndItsSkillLevelsRead()
+    {
+        Host.StartWebServices();
+        Play.Start();
+        Answered(() => Calls().Contains("getPlayerData"), "the skill levels to be read");
+
+        Assert.Equal(new[] { "getPlayer", "createPlayer", "getPlayer", "getPlayerData" }, Calls());
+        var requests = Leaderboard();
+        Assert.Single(requests.Select(r => r.Fields["username"]).Distinct());
+        Assert.NotNull(Host.WebServices.FindPlayer(requests[0].Fields["username"]));
+        Assert.Equal("skills", requests.Last().Fields["key"]);
+    }
+
+    [Fact]
+    public void AReachedLevelBecomesTheBestLevelAndAShopUpgradeIsStoredOnTheLeaderboard()
+    {
+        Host.StartWebServices();
+        string dir = TestData.NewDir();
+        EngineHost.Reset(dir);
+        CoinManager.Add(1000);
+        Play.ToMainMenu(dir);
+        Answered(() => Calls().Contains("getPlayerData"), "the player to be read");
+        string user = Leaderboard()[0].Fields["username"];
+
+        SolravioUser.ReachLevel(7);
+        Answered(() => SolravioUser.BestLevel() == 7, "the best level to be 7");
+        Assert.Equal(7, Host.WebServices.FindPlayer(user).BestScore);
+
+        Play.Tap("btn_start");
+        Play.Tap("btn_menu_shop");
+        Play.Tap("btnUpgrade");
+        Answered(() => Host.WebServices.FindPlayer(user).Data.ContainsKey("skills.BasicSkill"), "the level to be stored");
+        Assert.Equal("2", Host.WebServices.FindPlayer(user).Data["skills.BasicSkill"]);
+    }
+
+    [Fact]
+    public void TheCoinPageShowsTheStorePackagesAndAddsCoinsOnlyForAPaidPurchaseOrAWatchedAd()
+    {
+        Play.ToMainMenu();
+        Play.Tap("btn_start");
+        Play.Tap("btn_menu_coin");
+        Play.Until(() => Items().Length == 2 && Items().All(i => i.buyButton.canBuy), "the packages");
+        var first = Items().Single(i => i.id.EndsWith("package1"));
+        var second = Items().Single(i => i.id.EndsWith("package2"));
+        Assert.Equal(new[] { "Coin + 1000", "$0.99", "Coin + 3000", "$2.99" },
+                     new[] { first.textCoin.text, Price(first), second.textCoin.text, Price(second) });
+
+        int coins = CoinManager.Current();
+        TapOn(first.buyButton);
+        Assert.Equal(coins, CoinManager.Current());
+
+        com.pelsalix.unityiap.Main.PayNextPurchases = true;
+        TapOn(first.buyButton);
+        Assert.Equal(coins + 1000, CoinManager.Current());
+
+        Play.Tap("btn_FreeCoin");
+        Assert.Equal(coins + 1000 + AdColony.RewardAmount, CoinManager.Current());
+    }
+
+    [Fact]
+    public void AfterAWinTheShareLogsInAndPostsAndABoxPaysTheDrawnMultipleOfTheRoundsCoins()
+    {
+        Play.ToStage(1);
+        int before = CoinManager.Current();
+        WinTheStage();
+        int round = CoinManager.Current() - before;
+        Play.Tap("btnClose");
+        Play.Tap("btn_FbShare");
+        Assert.True(Facebook.FB.IsLoggedIn);
+        Assert.Single(Facebook.FB.PostedFeeds);
+
+        int coins = CoinManager.Current();
+        Play.Tap("Box2");
+        var result = Play.Find<PopUpMessage.LuckyDrawResultPopManager>();
+        Play.Until(() => result.textMesh.text != "", "the drawn multiple");
+        float multiple = float.Parse(result.textMesh.text.Substring(1));
+        Assert.Contains(multiple, new[] { 1.5f, 2f, 3f, 4f, 5f });
+        Assert.Equal(coins + Mathf.CeilToInt(round * (multiple - 1)), CoinManager.Current());
+    }
+
+    [Fact]
+    public void AButtonPressAndEveryTenthPlayedMinuteReachTheCollector()
+    {
+        string dir = TestData.NewDir();
+        EngineHost.Reset(dir);
+        Prefs.SetInt("played time", 9);
+        Prefs.Save();
+        Play.ToMainMenu(dir);
+        Play.Tap("btn_credit");
+
+        Answered(() => Hit("Button Event", "MainMenu", "btn_credit"), "the button hit");
+        Answered(() => Hit("Time", "Played Minutes", "10"), "the played-minute hit");
+    }
+
+    [Fact]
+    public void TheBannerShowsOnTheMenuAndThePausePopupAndHidesWhilePlaying()
+    {
+        Play.ToMainMenu();
+        Assert.True(com.pelsalix.unityadmob.Main.Shown);
+        Play.Tap("btn_start");
+        Play.Tap("btn_stage(Clone)");
+        Play.Until(() => NormalIngameManager.instance != null && NormalIngameManager.instance.statusCurrent == IngameStatus.Playing, "stage 1");
+        Assert.False(com.pelsalix.unityadmob.Main.Shown);
+
+        Play.Tap("IngamePause");
+        Assert.True(com.pelsalix.unityadmob.Main.Shown);
+        Play.Tap("Pause_Resume");
+        Play.Until(() => NormalIngameManager.instance.statusCurrent == IngameStatus.Playing, "play to resume");
+        Assert.False(com.pelsalix.unityadmob.Main.Shown);
+    }
+
+    // Runs frames until the condition holds, in real time too: web requests are answered on other threads.
+    static void Answered(Func<bool> condition, string what)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!condition() && clock.Elapsed.TotalSeconds < 15)
+        {
+            Host.Frame();
+            Thread.Sleep(2);
+        }
+        Assert.True(condition(), "timed out waiting for " + what);
+    }
+
+    static WebServices.RecordedRequest[] Leaderboard()
+    {
+        return Host.WebServices.Requests.Where(r => r.Path.StartsWith("/v1/")).ToArray();
+    }
+
+    static string[] Calls()
+    {
+        return Leaderboard().Select(r => r.Path.Substring(4)).ToArray();
+    }
+
+    static bool Hit(string category, string action, string label)
+    {
+        return Host.WebServices.AnalyticsHits.Any(h => h["ec"] == category && h["ea"] == action && h["el"] == label);
+    }
+
+    static BuyCoinItem[] Items()
+    {
+        return UnityEngine.Object.FindObjectsOfType(typeof(BuyCoinItem)).Cast<BuyCoinItem>().ToArray();
+    }
+
+    static string Price(BuyCoinItem item)
+    {
+        return item.buyButton.transform.Find("Price").GetComponent<TextMesh>().text;
+    }
+
+    static void TapOn(KUIButton button)
+    {
+        Play.Until(() => button.currentStatus == KUIButton.Status.Normal, button.name + " to be tappable");
+        Host.Tap((Vector2)Play.Find<MainMenuManager>().camera.WorldToScreenPoint(button.collider.bounds.center));
+    }
+
+    // Plays the stage as a player does: taps the lowest saucer in sight, closes the boss notice, until the win.
+    static void WinTheStage()
+    {
+        var game = NormalIngameManager.instance;
+        var cam = Play.Find<TouchShooter>().camera;
+        while (game.statusCurrent != IngameStatus.Unlock && game.statusCurrent != IngameStatus.Win)
+        {
+            if (Time.time > 400 || game.statusCurrent == IngameStatus.Lose) Assert.Fail("no win\n" + Host.ScreenText());
+            if (game.statusCurrent == IngameStatus.BossNotice)
+            {
+                Play.Tap("btnClose");
+                Play.Until(() => game.statusCurrent != IngameStatus.BossNotice, "the boss notice to close");
+                continue;
+            }
+            var target = UnityEngine.Object.FindObjectsOfType(typeof(Models.Ufo)).Cast<Models.Ufo>()
+                .Where(u => u.hp > 0 && u.collider != null && u.collider.enabled)
+                .Select(u => cam.WorldToScreenPoint(u.collider.bounds.center))
+                .Where(p => p.x > 0 && p.x < Host.Width && p.y > 0.11f * Host.Height && p.y < 0.85f * Host.Height)
+                .OrderBy(p => p.y).FirstOrDefault();
+            if (target != Vector3.zero) Host.Tap((Vector2)target);
+            else Host.Frame();
+        }
+    }
+}
