@@ -123,10 +123,11 @@ public static class Host
         return Camera.allCameras.FirstOrDefault(c => c.enabled && (c.cullingMask & (1 << go.layer)) != 0);
     }
 
-    /// <summary>What a person would see: each active object with a renderer or text on, top of the screen first.</summary>
+    /// <summary>What a person would see: each active object with a renderer or text on, top of the screen first,
+    /// leaving out what a large image drawn over it hides.</summary>
     public static string ScreenText()
     {
-        var lines = new List<KeyValuePair<Vector3, string>>();
+        var shown = new List<Shown>();
         foreach (var go in EngineHost.SceneObjects())
         {
             var renderer = go.GetComponent<Renderer>();
@@ -137,7 +138,8 @@ public static class Host
             var material = renderer.sharedMaterial;
             if (text == null && (material == null || material.color.a <= 0)) continue;
             if (text != null && string.IsNullOrEmpty(text.text)) continue;
-            if (go.transform.lossyScale.x == 0 || go.transform.lossyScale.y == 0) continue;
+            Vector3 size = go.transform.lossyScale;
+            if (size.x == 0 || size.y == 0) continue;
             var pos = cam.WorldToScreenPoint(go.transform.position);
             if (pos.x < 0 || pos.x > Width || pos.y < 0 || pos.y > Height) continue;
             var line = new StringBuilder();
@@ -146,12 +148,30 @@ public static class Host
             else line.Append("  " + material.name);
             var button = go.GetComponent<KUIButton>();
             if (button != null) line.Append("  [" + button.currentStatus + "]");
-            lines.Add(new KeyValuePair<Vector3, string>(pos, line.ToString()));
+            Vector3 a = cam.WorldToScreenPoint(go.transform.position - size / 2), b = cam.WorldToScreenPoint(go.transform.position + size / 2);
+            bool large = text == null && Math.Abs((b.x - a.x) * (b.y - a.y)) >= 0.2f * Width * Height;
+            shown.Add(new Shown { pos = pos, depth = cam.depth, min = new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y)), max = new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y)), large = large, line = line.ToString() });
         }
         var sb = new StringBuilder();
         sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "--- screen {0}x{1}, scene {2}, {3:0.0} s ---", Width, Height, Application.loadedLevelName, Time.time));
-        foreach (var l in lines.OrderByDescending(l => Math.Round(l.Key.y)).ThenBy(l => l.Key.x))
-            sb.AppendLine(l.Value);
+        foreach (var s in shown.Where(s => !shown.Any(over => over.large && over.Covers(s))).OrderByDescending(s => Math.Round(s.pos.y)).ThenBy(s => s.pos.x))
+            sb.AppendLine(s.line);
         return sb.ToString();
+    }
+
+    class Shown
+    {
+        public Vector3 pos;
+        public Vector2 min, max;
+        public float depth;
+        public bool large;
+        public string line;
+
+        /// <summary>Drawn after the other (a later camera, or nearer in the same) and over its place.</summary>
+        public bool Covers(Shown other)
+        {
+            bool later = depth > other.depth || (depth == other.depth && pos.z < other.pos.z - 0.001f);
+            return later && other.pos.x >= min.x && other.pos.x <= max.x && other.pos.y >= min.y && other.pos.y <= max.y;
+        }
     }
 }
