@@ -347,7 +347,7 @@ public class NormalGameController : GameController {
 				break;
 			}
 			case Models.UfoSuck.SuckStatus.Stay: {
-				if (IngameManager.instance.statusCurrent == IngameManager.Status.Playing) {
+				if (IngameManager.instance.statusCurrent == IngameManager.Status.Playing && human.hp > 0) {
 					// Drain speed: 100 hp over suckTime seconds, e.g. with suckTime 4 a human
 					// loses 25 hp per second.
 					human.hp -= Time.deltaTime * (100/sucker.suckTime);
@@ -355,7 +355,8 @@ public class NormalGameController : GameController {
 						human.RemoveFeature(typeof(Models.HumanMove));
 						human.AddFeature(typeof(Models.HumanSuck), null);
 					}
-					// Drain applies only while Playing; the warning is shown in every status.
+					// Drain applies only while Playing and to a person not yet lost, so each person
+					// costs one life; the warning is shown in every status.
 					if (human.hp <= 0) RemoveHuman(human);
 				}
 				NormalIngameManager.instance.DisplayMessageWarning(true);

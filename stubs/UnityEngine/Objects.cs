@@ -526,7 +526,6 @@ namespace UnityEngine
         {
             Time.BeginFrame(dt);
             Input.BeginFrame();
-            Physics.Step();
 
             for (int pass = 0; pass < 8; pass++)
             {
@@ -539,6 +538,7 @@ namespace UnityEngine
                 }
                 if (!any) break;
             }
+            Physics.Step();
 
             foreach (MonoBehaviour mb in Behaviours())
                 if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) CallLifecycle(mb, "Update");
