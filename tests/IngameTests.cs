@@ -209,7 +209,7 @@ public class IngameTests
 
     static Models.Ufo[] Saucers()
     {
-        return UnityEngine.Object.FindObjectsOfType(typeof(Models.Ufo)).Cast<Models.Ufo>().Where(u => u.hp > 0).ToArray();
+        return Find.AllTypeOf<Models.Ufo>().Where(u => u.hp > 0).ToArray();
     }
 
     /// <summary>A saucer below the top bar that no other saucer overlaps, so a tap on it reaches it.</summary>
@@ -265,7 +265,7 @@ public class IngameTests
         Play.Tap("btn_Win_Stage");
         Play.Until(() => Play.Find<SelectMenu.SelectMenuManager>() != null
                          && Play.Find<SelectMenu.SelectMenuManager>().renderer.sharedMaterial.name == "Materials/SelectMenu/Stage", "the stage page");
-        Func<StageButton> button = () => UnityEngine.Object.FindObjectsOfType(typeof(StageButton)).Cast<StageButton>().FirstOrDefault(b => b.stage == stage);
+        Func<StageButton> button = () => Find.AllTypeOf<StageButton>().FirstOrDefault(b => b.stage == stage);
         if (!Host.WaitFor(() => button() != null, 2)) Play.Tap("btnStageUp");
         var gui = Play.Find<NormalIngameGUIManager>().camera;
         Play.Until(() =>

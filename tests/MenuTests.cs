@@ -71,7 +71,7 @@ public class MenuTests
         Play.Tap("btn_start");
         Play.Until(() => Play.Find<StageButton>() != null, "the stage page");
         Play.Until(() => Object.FindObjectsOfType(typeof(StageButton)).Length == 3, "three stages");
-        var locked = Object.FindObjectsOfType(typeof(StageButton)).Cast<StageButton>().First(b => b.stage == 2);
+        var locked = Find.AllTypeOf<StageButton>().First(b => b.stage == 2);
         Play.Until(() => locked.isLock, "stage 2 to show locked");
         var cam = Play.Find<MainMenuManager>().camera;
         Host.Tap((Vector2)cam.WorldToScreenPoint(locked.transform.position));

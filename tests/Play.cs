@@ -41,7 +41,7 @@ static class Play
 
     public static T Find<T>(string name = null) where T : Component
     {
-        return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(c => name == null || c.name == name);
+        return global::Find.AllTypeOf<T>().FirstOrDefault(c => name == null || c.name == name);
     }
 
     public static bool Shows(string name)

@@ -152,7 +152,7 @@ public class ServicesTests
 
     static BuyCoinItem[] Items()
     {
-        return UnityEngine.Object.FindObjectsOfType(typeof(BuyCoinItem)).Cast<BuyCoinItem>().ToArray();
+        return Find.AllTypeOf<BuyCoinItem>();
     }
 
     static string Price(BuyCoinItem item)
@@ -180,7 +180,7 @@ public class ServicesTests
                 Play.Until(() => game.statusCurrent != IngameStatus.BossNotice, "the boss notice to close");
                 continue;
             }
-            var target = UnityEngine.Object.FindObjectsOfType(typeof(Models.Ufo)).Cast<Models.Ufo>()
+            var target = Find.AllTypeOf<Models.Ufo>()
                 .Where(u => u.hp > 0 && u.collider != null && u.collider.enabled)
                 .Select(u => cam.WorldToScreenPoint(u.collider.bounds.center))
                 .Where(p => p.x > 0 && p.x < Host.Width && p.y > 0.11f * Host.Height && p.y < 0.85f * Host.Height)
