@@ -254,32 +254,14 @@ namespace WebServices
 			return JsonSerializer.Serialize(new Dictionary<string, string> { { "success", message } });
 		}
 
-		// Query fields and the body's form fields (url-encoded or multipart).
+		// Query fields and the body's form fields (url-encoded, as WWWForm sends them).
 		static Dictionary<string, string> ReadFields(HttpListenerRequest request)
 		{
 			var fields = new Dictionary<string, string>();
 			ParseUrlEncoded(request.Url.Query.TrimStart('?'), fields);
-			if (!request.HasEntityBody)
-				return fields;
-			string body;
-			using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
-				body = reader.ReadToEnd();
-			string type = request.ContentType ?? "";
-			int b = type.IndexOf("boundary=", StringComparison.OrdinalIgnoreCase);
-			if (type.StartsWith("multipart/form-data", StringComparison.OrdinalIgnoreCase) && b >= 0) {
-				string boundary = "--" + type.Substring(b + 9).Split(';')[0].Trim('"');
-				foreach (string part in body.Split(boundary)) {
-					int nameAt = part.IndexOf("name=\"");
-					int split = part.IndexOf("\r\n\r\n");
-					if (nameAt < 0 || split < 0)
-						continue;
-					string name = part.Substring(nameAt + 6, part.IndexOf('"', nameAt + 6) - nameAt - 6);
-					string value = part.Substring(split + 4);
-					fields[name] = value.EndsWith("\r\n") ? value.Substring(0, value.Length - 2) : value;
-				}
-			} else {
-				ParseUrlEncoded(body, fields);
-			}
+			if (request.HasEntityBody)
+				using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
+					ParseUrlEncoded(reader.ReadToEnd(), fields);
 			return fields;
 		}
 
