@@ -60,8 +60,8 @@ static class Play
     {
         var button = EngineHost.SceneObjects().Select(g => g.GetComponent<KUIButton>())
             .FirstOrDefault(b => b != null && b.name == name && b.gameObject.activeInHierarchy && b.currentStatus == KUIButton.Status.Normal);
-        if (button == null || Host.ScreenPointOf(name) == null) return false;
-        Vector2 before = Host.ScreenPointOf(name).Value;
+        Vector2? before = button == null ? null : Host.ScreenPointOf(name);
+        if (before == null) return false;
         Host.Frame();
         return Host.ScreenPointOf(name) == before;
     }
