@@ -16,8 +16,8 @@ public class IngameTests
         Play.ToStage(1);
         var game = NormalIngameManager.instance;
         var waveKinds = new WaveData(1).ufoTypes.Select(t => "ufo" + t.type + "(Clone)").ToArray();
-        Play.Until(() => Saucers().Length >= 3, "wave 1's saucers");
-        Assert.All(Saucers(), ufo => Assert.Contains(ufo.name, waveKinds));
+        Play.Until(() => Play.Saucers().Length >= 3, "wave 1's saucers");
+        Assert.All(Play.Saucers(), ufo => Assert.Contains(ufo.name, waveKinds));
         Assert.Equal(8, UnityEngine.Object.FindObjectsOfType(typeof(Models.Human)).Length);
         var life = Host.FindActive("Life").GetComponent<TextMesh>();
         Assert.Equal("x5", life.text);
@@ -87,7 +87,7 @@ public class IngameTests
         Assert.Equal(hp, held.hp);
         Play.Until(() => held.hp == 0, "the flashlight to fire", 5);
 
-        Defend(() => mg.currentStatus == KUIButton.Status.Normal, "the machine gun's cooldown", 40);
+        Play.Defend(() => mg.currentStatus == KUIButton.Status.Normal, "the machine gun's cooldown", 40);
         Assert.True(Time.time - used >= saved.CurrentPowerOf(Skill.Type.MachineGun).coolDownTime);
     }
 
@@ -98,7 +98,7 @@ public class IngameTests
         var game = NormalIngameManager.instance;
         Play.Tap("IngamePause");
         Assert.Equal(Status.Pause, game.statusCurrent);
-        var ufo = Saucers().OrderByDescending(u => u.position.y).First();
+        var ufo = Play.Saucers().OrderByDescending(u => u.position.y).First();
         Vector3 at = ufo.position;
         Host.Wait(1);
         Assert.Equal(at, ufo.position);
@@ -123,7 +123,7 @@ public class IngameTests
     public void WinningUnlocksTheMachineGunAtStage1PaysStage2sBonusOnceAndTheStageButtonOpensTheStages()
     {
         Play.ToStage(1);
-        bool bossNoticed = ClearStage();
+        bool bossNoticed = Play.ClearStage();
         Assert.True(bossNoticed);
         int paid = CoinManager.Current();
         Assert.True(paid > 0);
@@ -138,7 +138,7 @@ public class IngameTests
 
         int before = CoinManager.Current();
         ToStageFromWinPopup(2);
-        ClearStage();
+        Play.ClearStage();
         int collected = int.Parse(Host.FindActive("Money").GetComponent<TextMesh>().text);
         Play.Until(() => Play.Find<PopUpMessage.UnlockBonusPopMessageManager>() != null
                          && Play.Find<PopUpMessage.UnlockBonusPopMessageManager>().textMesh.text == "+3000", "the 3000 bonus");
@@ -147,7 +147,7 @@ public class IngameTests
 
         before = CoinManager.Current();
         ToStageFromWinPopup(2);
-        ClearStage();
+        Play.ClearStage();
         Play.Until(() => NormalIngameManager.instance.statusPrevious == Status.Unlock, "the win popup past the unlock step");
         Assert.Null(Play.Find<PopUpMessage.UnlockBonusPopMessageManager>());
         Assert.Equal(before + int.Parse(Host.FindActive("Money").GetComponent<TextMesh>().text), CoinManager.Current());
@@ -201,22 +201,17 @@ public class IngameTests
 
         // Stage 2 starts at wave 11: its first saucer is wave 11's first kind, with the finger hint of a stage's first wave.
         Play.ToStage(2);
-        Play.Until(() => Saucers().Length > 0, "the first saucer");
-        var first = Saucers().Single();
+        Play.Until(() => Play.Saucers().Length > 0, "the first saucer");
+        var first = Play.Saucers().Single();
         Assert.Equal("ufo" + new WaveData(11).ufoTypes[0].type + "(Clone)", first.name);
         Assert.NotNull(first.transform.Find("Body/Finger(Clone)"));
-    }
-
-    static Models.Ufo[] Saucers()
-    {
-        return Find.AllTypeOf<Models.Ufo>().Where(u => u.hp > 0).ToArray();
     }
 
     /// <summary>A saucer below the top bar that no other saucer overlaps, so a tap on it reaches it.</summary>
     static Models.Ufo FreeSaucer()
     {
         Models.Ufo free = null;
-        Play.Until(() => (free = Saucers().FirstOrDefault(u => u.position.y < 2.5f && !Saucers().Any(o => o != u
+        Play.Until(() => (free = Play.Saucers().FirstOrDefault(u => u.position.y < 2.5f && !Play.Saucers().Any(o => o != u
                           && o.collider.bounds.Intersects(u.collider.bounds)))) != null, "a saucer to tap");
         return free;
     }
@@ -229,34 +224,6 @@ public class IngameTests
     static void TapOn(Models.Ufo ufo)
     {
         Host.Tap(ScreenPoint(ufo));
-    }
-
-    /// <summary>Plays on, hurting every saucer by the basic attack each frame as the game's hit code does and
-    /// closing the boss notice, until the condition holds.</summary>
-    static void Defend(Func<bool> until, string what, float seconds)
-    {
-        var game = NormalIngameManager.instance;
-        Play.Until(() =>
-        {
-            if (game.statusCurrent == Status.BossNotice) Host.Tap("btnClose");
-            if (game.statusCurrent == Status.Playing)
-                foreach (var ufo in Saucers()) ufo.hp -= BasicAttackData.CurrentDamage();
-            return until();
-        }, what, seconds);
-    }
-
-    /// <summary>Clears every wave up to the boss wave; true when the boss notice showed the boss.</summary>
-    static bool ClearStage()
-    {
-        var game = NormalIngameManager.instance;
-        bool bossNoticed = false;
-        Defend(() =>
-        {
-            var notice = Play.Find<PopUpMessage.BossPopMessageManager>();
-            bossNoticed |= notice != null && notice.bossRenderer.sharedMaterial.name == "Materials/EnemyNotice/notice_ufo_13";
-            return (game.statusCurrent & (Status.Win | Status.Unlock)) != 0;
-        }, "the boss wave to be cleared", 400);
-        return bossNoticed;
     }
 
     /// <summary>From the win popup's stage button, through the stage page, into the given stage.</summary>

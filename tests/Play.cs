@@ -92,4 +92,37 @@ static class Play
                     && NormalIngameManager.instance.statusCurrent == IngameManager.Status.Playing, "stage " + stage, 20);
         return dir;
     }
+
+    public static Models.Ufo[] Saucers()
+    {
+        return global::Find.AllTypeOf<Models.Ufo>().Where(u => u.hp > 0).ToArray();
+    }
+
+    /// <summary>Plays on, hurting every saucer by the basic attack each frame as the game's hit code does and
+    /// closing the boss notice, until the condition holds.</summary>
+    public static void Defend(Func<bool> until, string what, float seconds)
+    {
+        var game = NormalIngameManager.instance;
+        Play.Until(() =>
+        {
+            if (game.statusCurrent == IngameManager.Status.BossNotice) Host.Tap("btnClose");
+            if (game.statusCurrent == IngameManager.Status.Playing)
+                foreach (var ufo in Saucers()) ufo.hp -= BasicAttackData.CurrentDamage();
+            return until();
+        }, what, seconds);
+    }
+
+    /// <summary>Clears every wave up to the boss wave; true when the boss notice showed the boss.</summary>
+    public static bool ClearStage()
+    {
+        var game = NormalIngameManager.instance;
+        bool bossNoticed = false;
+        Defend(() =>
+        {
+            var notice = Play.Find<PopUpMessage.BossPopMessageManager>();
+            bossNoticed |= notice != null && notice.bossRenderer.sharedMaterial.name == "Materials/EnemyNotice/notice_ufo_13";
+            return (game.statusCurrent & (IngameManager.Status.Win | IngameManager.Status.Unlock)) != 0;
+        }, "the boss wave to be cleared", 400);
+        return bossNoticed;
+    }
 }

@@ -76,7 +76,7 @@ public class ServicesTests
     {
         Play.ToStage(1);
         int before = CoinManager.Current();
-        WinTheStage();
+        Play.ClearStage();
         int round = CoinManager.Current() - before;
         Play.Tap("btnClose");
         Play.Tap("btn_FbShare");
@@ -164,29 +164,5 @@ public class ServicesTests
     {
         Play.Until(() => button.currentStatus == KUIButton.Status.Normal, button.name + " to be tappable");
         Host.Tap((Vector2)Play.Find<MainMenuManager>().camera.WorldToScreenPoint(button.collider.bounds.center));
-    }
-
-    // Plays the stage as a player does: taps the lowest saucer in sight, closes the boss notice, until the win.
-    static void WinTheStage()
-    {
-        var game = NormalIngameManager.instance;
-        var cam = Play.Find<TouchShooter>().camera;
-        while (game.statusCurrent != IngameStatus.Unlock && game.statusCurrent != IngameStatus.Win)
-        {
-            if (Time.time > 400 || game.statusCurrent == IngameStatus.Lose) Assert.Fail("no win\n" + Host.ScreenText());
-            if (game.statusCurrent == IngameStatus.BossNotice)
-            {
-                Play.Tap("btnClose");
-                Play.Until(() => game.statusCurrent != IngameStatus.BossNotice, "the boss notice to close");
-                continue;
-            }
-            var target = Find.AllTypeOf<Models.Ufo>()
-                .Where(u => u.hp > 0 && u.collider != null && u.collider.enabled)
-                .Select(u => cam.WorldToScreenPoint(u.collider.bounds.center))
-                .Where(p => p.x > 0 && p.x < Host.Width && p.y > 0.11f * Host.Height && p.y < 0.85f * Host.Height)
-                .OrderBy(p => p.y).FirstOrDefault();
-            if (target != Vector3.zero) Host.Tap((Vector2)target);
-            else Host.Frame();
-        }
     }
 }
