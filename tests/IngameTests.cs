@@ -49,6 +49,25 @@ public class IngameTests
     }
 
     [Fact]
+    public void ASwitchSaucerHitForItsLastHpBeforeItHasATargetDiesAndPaysItsCoins()
+    {
+        string dir = TestData.NewDir();
+        EngineHost.Reset(dir);
+        Prefs.SetInt(ResourcesManager.SaveKey.BasicSkill, 8);
+        Prefs.Save();
+        Play.ToStage(7, dir);
+        Play.Until(() => Play.Saucers().Length > 0, "the first saucer");
+        var ufo = Play.Saucers().Single();
+        Assert.Null(((Models.UfoSwitchSuck)ufo.getFeature<Models.UfoSwitchSuck>()).target);
+        Assert.True(ufo.hp <= BasicAttackData.CurrentDamage());
+
+        string coins = Mathf.RoundToInt(ufo.GetMaxHp()).ToString();
+        Play.Find<TouchShooter>().hitReceiver(TouchPhase.Began, ufo);
+        var money = Host.FindActive("Money").GetComponent<TextMesh>();
+        Play.Until(() => !ufo && money.text == coins, "the saucer to die and pay");
+    }
+
+    [Fact]
     public void MachineGunStickerAndFlashlightWorkAndAUsedSkillWaitsForItsCooldown()
     {
         string dir = TestData.NewDir();

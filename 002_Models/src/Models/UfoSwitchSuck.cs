@@ -45,8 +45,8 @@ namespace Models {
 					Array.Sort(humans, (x, y) => {
 						return -Vector3.Distance(x.transform.position, currentPos).CompareTo(Vector3.Distance(y.transform.position, currentPos));
 					});
-					// The old target loses its lift before being replaced.
-					target.RemoveFeature(typeof(HumanSuck));
+					// The old target, if there is one yet, loses its lift before being replaced.
+					if (target != null) target.RemoveFeature(typeof(HumanSuck));
 					// The upper bound is exclusive, so with one human humans.Length / 2 is 0 and
 					// index 0 is picked.
 					target = humans[UnityEngine.Random.Range(0, humans.Length / 2)];
