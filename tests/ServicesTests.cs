@@ -93,8 +93,9 @@ public class ServicesTests
     }
 
     [Fact]
-    public void AButtonPressAndEveryTenthPlayedMinuteReachTheCollector()
+    public void AButtonPressEveryTenthPlayedMinuteAndOneSessionPerStagePlayedReachTheCollector()
     {
+        Host.StartWebServices();
         string dir = TestData.NewDir();
         EngineHost.Reset(dir);
         Prefs.SetInt("played time", 9);
@@ -104,6 +105,20 @@ public class ServicesTests
 
         Answered(() => Hit("Button Event", "MainMenu", "btn_credit"), "the button hit");
         Answered(() => Hit("Time", "Played Minutes", "10"), "the played-minute hit");
+        Assert.Equal(0, Sessions("Start"));
+
+        Play.Tap("btnClose");
+        Play.Tap("btn_start");
+        Play.Tap("btn_stage(Clone)");
+        Play.Until(() => NormalIngameManager.instance != null && NormalIngameManager.instance.statusCurrent == IngameStatus.Playing, "stage 1");
+        Play.Tap("IngamePause");
+        Play.Tap("Pause_Resume");
+        Play.Until(() => NormalIngameManager.instance.statusCurrent == IngameStatus.Playing, "play to resume");
+        Answered(() => Sessions("Start") == 1, "the session start");
+        Assert.Equal(0, Sessions("End"));
+        Play.Until(() => NormalIngameManager.instance.statusCurrent == IngameStatus.Lose, "the stage to be lost", 120);
+        Answered(() => Sessions("End") == 1, "the session end");
+        Assert.Equal(1, Sessions("Start"));
     }
 
     [Fact]
@@ -148,6 +163,11 @@ public class ServicesTests
     static bool Hit(string category, string action, string label)
     {
         return Host.WebServices.AnalyticsHits.Any(h => h["ec"] == category && h["ea"] == action && h["el"] == label);
+    }
+
+    static int Sessions(string action)
+    {
+        return Host.WebServices.AnalyticsHits.Count(h => h["ec"] == "Session" && h["ea"] == action);
     }
 
     static BuyCoinItem[] Items()

@@ -63,7 +63,7 @@ public class NormalGameController : GameController {
 
 	public override void StatusChange(IngameManager.Status fromStatus, IngameManager.Status toStatus) {
 		// Each case runs when its status is left: Ready sets the lives, and ToBeEnd (left once the
-		// GUI has paid the coins) saves the best wave and turns to Win or Lose.
+		// GUI has paid the coins) ends the analytics session, saves the best wave and turns to Win or Lose.
 		switch (fromStatus) {
 			case IngameManager.Status.Ready: {
 				life = lifeMax;
@@ -71,7 +71,6 @@ public class NormalGameController : GameController {
 			}
 			case IngameManager.Status.Playing: {
 				NormalIngameManager.instance.LifeCurrent(life, lifeMax);
-				GATracking.TrackSession(true);
 				break;
 			}
 			case IngameManager.Status.ToBeEnd: {
@@ -119,6 +118,7 @@ public class NormalGameController : GameController {
 		switch (fromStatus) {
 			case IngameManager.Status.Ready: {
 				playingTime = 0;				
+				GATracking.TrackSession(true);
 				break;
 			}
 		}
