@@ -1,3 +1,6 @@
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 using SelectMenu;
 using SkillGroup;
 using UnityEngine;
@@ -7,15 +10,18 @@ using Xunit;
 public class ShopTests
 {
     [Fact]
-    public void UpgradesCostTheirPriceLockedSkillsWaitAndTheNoticeAsksForCoins()
+    public void UpgradesCostTheirPriceLockedSkillsWaitTheNoticeAsksForCoinsAndEachCountShownIsTheSavedCoins()
     {
         string dir = TestData.NewDir();
         EngineHost.Reset(dir);
         CoinManager.Add(8500);
         Play.ToMainMenu(dir);
         Play.Tap("btn_start");
+        Host.Wait(1);
+        Assert.All(CoinCountsShown(), count => Assert.Equal("8500", count));
         Play.Tap("btn_menu_shop");
         var basic = Panel<BasicSkillMenuManager>();
+        Assert.Equal(new[] { "8500" }, CoinCountsShown());
         Assert.False(Notice());
         int price = BasicAttackData.NextPrice();
         float damage = BasicAttackData.CurrentDamage();
@@ -56,6 +62,17 @@ public class ShopTests
         Play.Until(() => Play.Find<T>() != null && Play.Find<T>().transform.localScale.x > 0.5f
                          && Play.Find<KGui.KUIButton>("btnShopDown").currentStatus == KGui.KUIButton.Status.Normal, typeof(T).Name);
         return Play.Find<T>();
+    }
+
+    /// <summary>The coin counts on the screen the player prints: those of the counters' texts that it shows.</summary>
+    static string[] CoinCountsShown()
+    {
+        string screen = Host.ScreenText();
+        var cam = Play.Find<MainMenuManager>().camera;
+        return Find.AllTypeOf<TextMesh>().Where(t => t.transform.parent != null && t.transform.parent.name == "Coins")
+            .Select(t => cam.WorldToScreenPoint(t.transform.position))
+            .Select(p => Regex.Match(screen, string.Format(CultureInfo.InvariantCulture, @"\({0,4:0},{1,4:0}\) Text  text ""(\d+)""", p.x, p.y)))
+            .Where(m => m.Success).Select(m => m.Groups[1].Value).ToArray();
     }
 
     static bool Notice()
