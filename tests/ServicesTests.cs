@@ -93,9 +93,8 @@ public class ServicesTests
     }
 
     [Fact]
-    public void AButtonPressEveryTenthPlayedMinuteAndOneSessionPerStagePlayedReachTheCollector()
+    public void AButtonPressAndEveryTenthPlayedMinuteReachTheCollector()
     {
-        Host.StartWebServices();
         string dir = TestData.NewDir();
         EngineHost.Reset(dir);
         Prefs.SetInt("played time", 9);
@@ -105,25 +104,12 @@ public class ServicesTests
 
         Answered(() => Hit("Button Event", "MainMenu", "btn_credit"), "the button hit");
         Answered(() => Hit("Time", "Played Minutes", "10"), "the played-minute hit");
-        Assert.Equal(0, Sessions("Start"));
-
-        Play.Tap("btnClose");
-        Play.Tap("btn_start");
-        Play.Tap("btn_stage(Clone)");
-        Play.Until(() => NormalIngameManager.instance != null && NormalIngameManager.instance.statusCurrent == IngameStatus.Playing, "stage 1");
-        Play.Tap("IngamePause");
-        Play.Tap("Pause_Resume");
-        Play.Until(() => NormalIngameManager.instance.statusCurrent == IngameStatus.Playing, "play to resume");
-        Answered(() => Sessions("Start") == 1, "the session start");
-        Assert.Equal(0, Sessions("End"));
-        Play.Until(() => NormalIngameManager.instance.statusCurrent == IngameStatus.Lose, "the stage to be lost", 120);
-        Answered(() => Sessions("End") == 1, "the session end");
-        Assert.Equal(1, Sessions("Start"));
     }
 
     [Fact]
-    public void TheBannerShowsOnTheMenuAndThePausePopupAndHidesWhilePlaying()
+    public void TheBannerShowsOnTheMenuAndThePausePopupAndHidesWhilePlayingAndAStagePlayedIsOneAnalyticsSession()
     {
+        Host.StartWebServices();
         Play.ToMainMenu();
         Assert.True(com.pelsalix.unityadmob.Main.Shown);
         Play.Tap("btn_start");
@@ -136,6 +122,12 @@ public class ServicesTests
         Play.Tap("Pause_Resume");
         Play.Until(() => NormalIngameManager.instance.statusCurrent == IngameStatus.Playing, "play to resume");
         Assert.False(com.pelsalix.unityadmob.Main.Shown);
+
+        Answered(() => Sessions("Start") == 1, "the session start");
+        Assert.Equal(0, Sessions("End"));
+        Play.Until(() => NormalIngameManager.instance.statusCurrent == IngameStatus.Lose, "the stage to be lost", 120);
+        Answered(() => Sessions("End") == 1, "the session end");
+        Assert.Equal(1, Sessions("Start"));
     }
 
     // Runs frames until the condition holds, in real time too: web requests are answered on other threads.
