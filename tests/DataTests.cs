@@ -75,6 +75,11 @@ public class DataTests
         BasicAttackData.Upgrade();
         Assert.Equal(top, BasicAttackData.CurrentLevel());
         Assert.Equal(-1, BasicAttackData.NextPrice());
+
+        // A saved level above the table's top reads as the top.
+        Prefs.SetInt(ResourcesManager.SaveKey.BasicSkill, top + 2);
+        Assert.Equal(new[] { -1, -1 }, new[] { BasicAttackData.NextLevel(), BasicAttackData.NextPrice() });
+        Assert.Equal(rows.Single(r => r.level == top).power, BasicAttackData.CurrentDamage());
     }
 
     [Fact]

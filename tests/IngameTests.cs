@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using KGui;
 using SkillGroup;
 using UnityEngine;
@@ -19,6 +20,13 @@ public class IngameTests
         Play.Until(() => Play.Saucers().Length >= 3, "wave 1's saucers");
         Assert.All(Play.Saucers(), ufo => Assert.Contains(ufo.name, waveKinds));
         Assert.Equal(8, UnityEngine.Object.FindObjectsOfType(typeof(Models.Human)).Length);
+        // A person walks 0.03 of the screen width a second: 0.2 world units in half a second.
+        var people = Find.AllTypeOf<Models.Human>();
+        var startX = people.Select(p => p.transform.position.x).ToArray();
+        Host.Wait(0.5f);
+        var walked = people.Select((p, i) => Math.Abs(p.transform.position.x - startX[i])).ToArray();
+        Assert.All(walked, x => Assert.True(x < 0.25f, "walked " + x));
+        Assert.Contains(walked, x => x > 0.15f);
         var life = Host.FindActive("Life").GetComponent<TextMesh>();
         Assert.Equal("x5", life.text);
 
@@ -92,6 +100,7 @@ public class IngameTests
         Assert.Equal(Status.Skilling, game.statusCurrent);
         Vector2 across = new Vector2(Host.Width / 2, ScreenPoint(held).y);
         Host.Tap(across);
+        Assert.Equal(12.8f, Host.FindActive("Sticker(Clone)").transform.lossyScale.x, 3);
         Host.Tap(across);
         Play.Until(() => game.statusCurrent == Status.Playing, "the play to go on");
         Assert.All(held.getAllFeatures(), feature => Assert.False(feature.enabled));
@@ -205,6 +214,31 @@ public class IngameTests
         skills.Update(skills.CurrentPowerOf(Skill.Type.MachineGun).maintainTime);
         Assert.True(coolingLeft > 0);
         Assert.True(skills.CanSkillBeActivated(Skill.Type.MachineGun));
+    }
+
+    [Fact]
+    public void ALoopStoppedAndAskedForAgainPlaysOnAsOneLoop()
+    {
+        EngineHost.Reset(TestData.NewDir());
+        AudioPlayer.PlaySFX(AudioPlayer.Clip.MessageWarning, true);
+        Host.Wait(0.5f);
+        AudioPlayer.StopSFX(AudioPlayer.Clip.MessageWarning);
+        AudioPlayer.PlaySFX(AudioPlayer.Clip.MessageWarning, true);
+        Host.Wait(3);
+        Assert.Equal(1, PendingLoops());
+
+        AudioPlayer.StopAllSFX();
+        AudioPlayer.PlaySFX(AudioPlayer.Clip.MessageWarning, true);
+        Host.Wait(3);
+        Assert.Equal(1, PendingLoops());
+    }
+
+    /// <summary>The audio player's loop coroutines that will replay their clip, read from the engine's coroutine list.</summary>
+    static int PendingLoops()
+    {
+        const BindingFlags internals = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+        var coroutines = (System.Collections.IList)typeof(Coroutine).Assembly.GetType("UnityEngine.Engine").GetField("coroutines", internals).GetValue(null);
+        return coroutines.Cast<Coroutine>().Count(co => typeof(Coroutine).GetField("routine", internals).GetValue(co).GetType().Name.Contains("LoopPlaySFX"));
     }
 
     [Fact]

@@ -9,6 +9,8 @@ public class MenuTests
     public void SplashFadesTheLogoThenReachesTheMainMenuThroughTheLoadingScreen()
     {
         Play.Start();
+        SceneManager.Back();
+        Assert.Null(SceneManager.currentScene);
         var logo = Play.Find<SplashManager>().logo;
         Play.Until(() => logo.material.color.a > 0.5f, "the logo to fade in");
 
@@ -40,6 +42,14 @@ public class MenuTests
     public void CreditsShowTheCreditText()
     {
         Play.ToMainMenu();
+        // A finger lifted elsewhere while another slides across the credits button does not release it.
+        Vector2 credit = Host.ScreenPointOf("btn_credit").Value;
+        EngineHost.SetTouches(new Touch(0, new Vector2(640, 500), Vector2.zero, TouchPhase.Ended), new Touch(1, credit, Vector2.right, TouchPhase.Moved));
+        Host.Frame();
+        EngineHost.SetTouches();
+        Host.Wait(1);
+        Assert.Null(Play.Find<PopUpMessage.CreditPopMessageManager>());
+
         Play.Tap("btn_credit");
         var credits = Play.Find<PopUpMessage.CreditPopMessageManager>();
         Play.Until(() => credits.textMesh.text.Length > 0, "the credit text");

@@ -45,6 +45,22 @@ public class ServicesTests
         Play.Tap("btnUpgrade");
         Answered(() => Host.WebServices.FindPlayer(user).Data.ContainsKey("skills.BasicSkill"), "the level to be stored");
         Assert.Equal("2", Host.WebServices.FindPlayer(user).Data["skills.BasicSkill"]);
+
+        // When the reload after a saved score fails, the user that was there stays.
+        SolravioUser.ReachLevel(9);
+        var clock = Stopwatch.StartNew();
+        while (Host.WebServices.FindPlayer(user).BestScore != 9 && clock.Elapsed.TotalSeconds < 15) Thread.Sleep(2);
+        Thread.Sleep(300);
+        Host.WebServices.Stop();
+        try
+        {
+            bool reloading = false;
+            Answered(() => (reloading |= SolravioUser.BestLevel() == 0) && SolravioUser.BestLevel() == 7, "the user to be kept");
+        }
+        finally
+        {
+            Host.StartWebServices();
+        }
     }
 
     [Fact]

@@ -42,6 +42,13 @@ public class AudioPlayer : MonoBehaviour
     }
 
     /// <summary>
+    /// The newest loop chain of each clip. A pending LoopPlaySFX of an older chain, one that was
+    /// stopped before a new loop request, ends without replaying.
+    /// </summary>
+    Dictionary<Clip, int> loopChain = new Dictionary<Clip, int>();
+    int loopChainCount;
+
+    /// <summary>
     /// Resolves a clip to its asset and volume. If audioClip stays null, nothing plays and
     /// LocalPlaySFX returns 0.
     /// </summary>
@@ -89,11 +96,11 @@ public class AudioPlayer : MonoBehaviour
                 break;
 
             case Clip.MessageWarning:
-                // A looping warning that is already in loopList gets no clip, so a second loop
-                // request does not start a parallel loop.
+                // A looping warning that is still looping gets no clip, so a second loop request
+                // does not start a parallel loop. A stopped one may start again.
                 if (loop)
                 {
-                    if (!loopList.ContainsKey(clip))
+                    if (!loopList.ContainsKey(clip) || !loopList[clip])
                     {
                         audioClip = ResourcesManager.Load<AudioClip>("Audio/SFX/warning");
                     }
@@ -126,7 +133,8 @@ public class AudioPlayer : MonoBehaviour
                 // Looping is emulated: after the clip's length, LoopPlaySFX replays it unless
                 // StopSFX has set this flag to false.
                 loopList[clip] = true;
-                StartCoroutine(LoopPlaySFX(clip, audioClip.length));
+                loopChain[clip] = ++loopChainCount;
+                StartCoroutine(LoopPlaySFX(clip, audioClip.length, loopChainCount));
             }
             
             retVal = audioClip.length;
@@ -135,11 +143,11 @@ public class AudioPlayer : MonoBehaviour
         return retVal;
     }
 
-    IEnumerator LoopPlaySFX(Clip clip, float time)
+    IEnumerator LoopPlaySFX(Clip clip, float time, int chain)
     {
         yield return new WaitForSeconds(time);
 
-        if (loopList.ContainsKey(clip))
+        if (loopList.ContainsKey(clip) && loopChain[clip] == chain)
         {
             if (loopList[clip])
             {

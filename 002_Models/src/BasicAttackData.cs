@@ -73,11 +73,11 @@ public class BasicAttackData
 	}
 	
 	/// <summary>
-	/// Returns -1 at the top level. Upgrade treats -1 as the stop marker.
+	/// Returns -1 at the top level or above it. Upgrade treats -1 as the stop marker.
 	/// </summary>
 	public static int NextLevel()
 	{
-		if(CurrentLevel() == max)
+		if(CurrentLevel() >= max)
 			return -1;
 		else
 			return CurrentLevel()+1;
@@ -85,7 +85,7 @@ public class BasicAttackData
 	
 	public static float NextDamage()
 	{
-		if(CurrentLevel() == max)
+		if(CurrentLevel() >= max)
 			return -1;
 		else
 			return dataDict[Mathf.Clamp(CurrentLevel()+1,1,max)].power;
@@ -93,7 +93,7 @@ public class BasicAttackData
 	
 	public static int NextPrice()
 	{
-		if(CurrentLevel() == max)
+		if(CurrentLevel() >= max)
 			return -1;
 		else
 			return dataDict[CurrentLevel()+1].price;

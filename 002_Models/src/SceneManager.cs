@@ -84,7 +84,7 @@ public class SceneManager : MonoBehaviour
 	/// </summary>
 	public static void BackToAndGoTo (string nameBack, Scene nextScene)
 	{
-		Scene find = currentScene.previous;
+		Scene find = (currentScene == null) ? null : currentScene.previous;
 		while (find != null) {
 			if (find.isRoot)
 				break;
@@ -114,11 +114,13 @@ public class SceneManager : MonoBehaviour
 	public static void Back (string name = null, Hashtable newData = null)
 	{
 		if (name == null) {
+			// On the root, or before any Change, there is no scene to go back to: stay.
+			if (currentScene == null || currentScene.previous == null)
+				return;
 			KUIButtonManager.DisableAllButton ();
 
 			Scene find = currentScene.previous;
 			print (find);
-			// Assumes a previous scene exists; called on the root this dereferences null.
 			while (!find.shouldBack && !find.isRoot) {
 				find = find.previous;
 				print (find);
@@ -131,7 +133,7 @@ public class SceneManager : MonoBehaviour
 			GameObject sceneManagerObject = new GameObject ();
 			sceneManagerObject.AddComponent<SceneManager> ();
 		} else {
-			Scene find = currentScene.previous;
+			Scene find = (currentScene == null) ? null : currentScene.previous;
 			while (find != null) {
 				if (find.isRoot)
 					break;

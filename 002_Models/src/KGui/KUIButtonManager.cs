@@ -144,8 +144,8 @@ namespace KGui
             List<KUIButton> list = new List<KUIButton>(KUIButtonManager.listButtons);
 
             Vector3 v3position = Vector3.zero;
-            // Holds the previous touch's event when a phase is not listed, such as Moved or
-            // Canceled, and starts as Cancel, which no case handles.
+            // Set for each touch: the other phases, such as Moved or Canceled, give Cancel, which
+            // no case below handles.
             KUIButton.Event eventType = KUIButton.Event.Cancel;
 
             // Check touches
@@ -166,6 +166,10 @@ namespace KGui
 
                     case TouchPhase.Stationary:
                         eventType = KUIButton.Event.Stay;
+                        break;
+
+                    default:
+                        eventType = KUIButton.Event.Cancel;
                         break;
                 }
 

@@ -192,6 +192,8 @@ namespace Models
 			
 			if (feature != null)
 			{
+				// Update drives the features, so the engine must not update them a second time.
+				feature.enabled = false;
 				List<HumanFeature> list = new List<HumanFeature>(features);
 				list.Add(feature);
 				features = list.ToArray();

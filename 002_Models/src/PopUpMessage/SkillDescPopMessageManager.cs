@@ -33,6 +33,12 @@ namespace PopUpMessage
 			for(int i = 1; i <= files.Length; ++i)
 			{
 				string file = string.Format("{0}/SkillDesc/skill{1}/image_{2}.jpg", Application.streamingAssetsPath, (int)skillType, i);
+				// WWW loads only URLs: a plain path, as the streaming assets path is on most
+				// platforms other than Android, takes the file scheme.
+				if(!file.Contains("://"))
+				{
+					file = "file://" + file;
+				}
 				files[i - 1] = file;
 			}
 			textures = new Texture[files.Length];
@@ -50,6 +56,7 @@ namespace PopUpMessage
 				// into it.
 				Texture2D texture = new Texture2D(32, 32, TextureFormat.RGB24, false);
 				www.LoadImageIntoTexture(texture);
+				www.Dispose();
 				// Frames not yet loaded stay null, so the animation may show empty frames at
 				// first.
 				textures[i] = texture;
@@ -57,12 +64,14 @@ namespace PopUpMessage
 		}
 
 		/// <summary>
-		/// Textures made in code are not freed with the object, so each one is destroyed here.
+		/// Textures and the material instance made in code are not freed with the object, so each
+		/// one is destroyed here.
 		/// </summary>
 		void OnDestroy()
 		{
 			StopCoroutine("LoadImages");
 			StopCoroutine("AnimationFrame");
+			Destroy(rendererAnimated.material);
 			if(textures == null)
 			{
 				return;

@@ -75,7 +75,7 @@ namespace SkillGroup {
 			Vector3 s = transform.localScale;
 			// Stretches width by aspect ratio relative to 4:3; on 16:9 the x scale grows by about
 			// 1.33.
-			s.x *= (float)Screen.width / (float)Screen.height / 0.75f;
+			s.x *= (float)Screen.width / (float)Screen.height * 0.75f;
 			transform.localScale = s;
 			AudioPlayer.PlaySFX(AudioPlayer.Clip.Sticker);
 		}

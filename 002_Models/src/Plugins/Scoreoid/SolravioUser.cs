@@ -22,14 +22,16 @@ namespace Plugins.Scoreoid
 		public static void CurrentUser(GetUserCallback getUserCallback)
 		{
 			if(getUserCallback != null) {
-				// The callback only fires on success; on an error or a null user it is never
-				// invoked.
+				// On an error or a null user the callback gets the error with no user.
 				ScoreoidUser.CurrentUser((error, obj) => {
 					if(error==Error.None && obj!=null) {
 						ConvertUser(obj);
 						// The user is reported after the skill fetch finishes, whether or not that
 						// fetch succeeded.
 						GetSkillsLevel((success)=>{ getUserCallback(error, currentUser); });
+					}
+					else {
+						getUserCallback(error, null);
 					}
 				});
 			}
