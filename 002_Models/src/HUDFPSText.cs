@@ -31,7 +31,7 @@ public class HUDFPSText : MonoBehaviour
         timeleft -= Time.deltaTime;
         // Adds each frame's instantaneous rate scaled by timeScale. While paused (timeScale 0),
         // frames add 0.
-        accum += Time.timeScale / Time.deltaTime;
+        accum += Time.deltaTime > 0 ? Time.timeScale / Time.deltaTime : 0;
         ++frames;
 
         // Once per interval: below 10 fps is red, below 30 is yellow, and anything else is green.

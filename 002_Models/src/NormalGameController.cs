@@ -274,7 +274,7 @@ public class NormalGameController : GameController {
 			// When all slots are taken, any x between 0.1 and 0.9 is used.
 			pos.x = UnityEngine.Random.Range(0.1f, 0.9f);
 		} else {
-			pos.x = (allUfo[Mathf.FloorToInt(UnityEngine.Random.value * allUfo.Count)]/10.0f);
+			pos.x = (allUfo[UnityEngine.Random.Range(0, allUfo.Count)]/10.0f);
 		}
 		
 		

@@ -86,6 +86,8 @@ public class StarGuiManager {
 		for(int i = 1; i <= 20; ++i)
 		{
 			yield return new WaitForSeconds(0.025f);
+			// DeleteAll may have destroyed the coin during its flight.
+			if(star.transform == null) break;
 			int index = (i-1)%renderers.Length;
 			for(int j = 0; j < renderers.Length; ++j)
 			{

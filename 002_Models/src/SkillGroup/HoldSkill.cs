@@ -88,8 +88,10 @@ namespace SkillGroup {
 
 		public void OnTriggerExit(Collider sender) {
 			if (this.OnHoldExit != null) {
-				// Looks downward from the collider, unlike the parent walk used on enter.
-				Models.Ufo senderUfo = sender.GetComponentInChildren<Models.Ufo> ();
+				// Walks up from the collider, as on enter, so a UFO's child collider finds it.
+				Models.Ufo senderUfo = null;
+				for (var senderTrans = sender.transform; senderUfo == null && senderTrans != null; senderTrans = senderTrans.parent)
+					senderUfo = senderTrans.GetComponent<Models.Ufo> ();
 				if(senderUfo != null) {
 					this.OnHoldExit(this, senderUfo);
 				}
