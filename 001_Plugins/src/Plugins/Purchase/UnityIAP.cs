@@ -42,7 +42,7 @@ namespace Plugins.Purchase
 		{
 			PurchaseItem item = Array.Find(instance.items, (PurchaseItem i) => i.id.Equals(key));
 			
-			if(updateDelegate != null) {
+			if(updateDelegate != null && item != null) {
 				item.ValueUpdateDelegate(updateDelegate);
 			}
 			
