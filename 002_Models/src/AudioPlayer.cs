@@ -158,7 +158,7 @@ public class AudioPlayer : MonoBehaviour
             }
             else
             {
-                // Drop the stopped entry so a later loop request can start again.
+                // The loop has ended: drop its entry, so the clip reads as not looping.
                 loopList.Remove(clip);
             }
         }
