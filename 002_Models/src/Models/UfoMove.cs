@@ -17,9 +17,9 @@ namespace Models
 				return;
 
 			Vector3 pos = ufo.camMain.WorldToViewportPoint(transform.position);
-			// Falls the full 0.89 of the screen height in 1 / timeToEnd seconds, then stops at the
-			// bottom clamp.
-			pos.y -= 0.89f * property.timeToEnd * Time.deltaTime;	// 0.89f = max - min
+			// Falls the full max - min of the screen height in 1 / timeToEnd seconds, then stops at
+			// the bottom clamp.
+			pos.y -= (max - min) * property.timeToEnd * Time.deltaTime;
 			pos.y = Mathf.Clamp(pos.y, min, max);
 			transform.position = ufo.camMain.ViewportToWorldPoint(pos);
 

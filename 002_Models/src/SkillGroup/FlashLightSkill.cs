@@ -43,9 +43,9 @@ namespace SkillGroup {
 		{
 			if (holder.GetType () != typeof(FlashLightSkillHolder))
 				return;
-			// Damage applies only after the beam fires and when the previous game status has bit
-			// 512 or 2048 set (2560 = 512 + 2048).
-			if (skillEnd && (((int)NormalIngameManager.instance.statusPrevious & 2560) > 0)) {
+			// Damage applies only after the beam fires and when the previous game status has a bit of
+			// SkillingToPlay set.
+			if (skillEnd && ((NormalIngameManager.instance.statusPrevious & IngameManager.Status.SkillingToPlay) > 0)) {
 				if (ufo != null)
 					ufo.hp -= power.power;
 			}
@@ -107,7 +107,7 @@ namespace SkillGroup {
 			// Toggles at 1.5/i seconds for i = 10..1 (0.15, ~0.17, … 0.75, 1.5): ten toggles that
 			// slow down, finishing as the holder is destroyed at 1.5 s.
 			for(int i=10; i>0; i--) {
-				Invoke("Flashing", (float)1.5f/i);
+				Invoke("Flashing", 1.5f/i);
 			}
 		}
 

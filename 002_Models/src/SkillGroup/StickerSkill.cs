@@ -29,10 +29,10 @@ namespace SkillGroup {
 		}
 
 		protected override void UfoHit(HoldSkillHolder holder, Models.Ufo ufo) {
-			// Catches only before the skill ends, while the current status has bit 512 set, and
-			// only for this skill's own holders.
+			// Catches only before the skill ends, while the current status has the Skill bit set,
+			// and only for this skill's own holders.
 			if (!skillEnd && 
-			    (((int)NormalIngameManager.instance.statusCurrent & 512) > 0) && 
+			    ((NormalIngameManager.instance.statusCurrent & IngameManager.Status.Skill) > 0) && 
 			    System.Array.Exists<HoldSkillHolder>(holders, h => h == holder)) {
 				base.UfoHit(holder, ufo);
 				if(ufo != null) {
