@@ -185,35 +185,35 @@ namespace KGui
 		private void ScaleOnSizeProcedure()
 		{
 			// Skipped when there is no camera yet or scaling is turned off.
-			if (!(this.camMain != null) || !this.scale)
+			if (this.camMain == null || !this.scale)
 			{
 				return;
 			}
 			Material material = this.renderer.material;
-			Vector3 vector = new Vector3((float)material.mainTexture.width * material.mainTextureScale.x, (float)material.mainTexture.height * material.mainTextureScale.y, base.transform.position.z);
+			Vector3 size = new Vector3(material.mainTexture.width * material.mainTextureScale.x, material.mainTexture.height * material.mainTextureScale.y, base.transform.position.z);
 			// Aspect of the visible texture region, such as 256x128 giving 2, kept while one axis
 			// follows the screen.
-			float num = vector.x / vector.y;
-			Vector2 a = new Vector2((float)Screen.width, (float)Screen.height);
-			Vector3 vector2 = this.camMain.ScreenToWorldPoint(new Vector3(0f, 0f, base.transform.position.z));
+			float aspect = size.x / size.y;
+			Vector2 screenSize = new Vector2(Screen.width, Screen.height);
+			Vector3 worldOrigin = this.camMain.ScreenToWorldPoint(new Vector3(0f, 0f, base.transform.position.z));
 			Vector3 localScale = base.transform.localScale;
 			// In portrait the width follows the screen width relative to sizeRef.x; otherwise the
 			// height follows the screen height relative to sizeRef.y.
 			if (Screen.orientation == ScreenOrientation.Portrait)
 			{
-				vector.x = a.x * vector.x / this.sizeRef.x;
-				vector.y = vector.x / num;
+				size.x = screenSize.x * size.x / this.sizeRef.x;
+				size.y = size.x / aspect;
 			}
 			else
 			{
-				vector.y = a.y * vector.y / this.sizeRef.y;
-				vector.x = vector.y * num;
+				size.y = screenSize.y * size.y / this.sizeRef.y;
+				size.x = size.y * aspect;
 			}
 			// The screen-space size is turned into a world size by measuring it from the world
 			// point of the screen origin.
-			Vector3 vector3 = this.camMain.ScreenToWorldPoint(vector);
-			localScale.x = vector3.x - vector2.x;
-			localScale.y = vector3.y - vector2.y;
+			Vector3 worldCorner = this.camMain.ScreenToWorldPoint(size);
+			localScale.x = worldCorner.x - worldOrigin.x;
+			localScale.y = worldCorner.y - worldOrigin.y;
 			// Divides out the parent's scale so the world size stays the same under a scaled
 			// parent.
 			if (base.transform.parent)

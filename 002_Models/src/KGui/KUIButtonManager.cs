@@ -15,10 +15,6 @@ namespace KGui
 		/// </summary>
 		private static List<KUIButton> listButtons;
 		private Camera camMain;
-		
-		public KUIButtonManager()
-		{
-		}
 
         public static void AddAllSenceButtons(KUIButton.Listener d)
         {
@@ -86,11 +82,8 @@ namespace KGui
 			}
 			else
 			{
-				KUIButton[] componentsInChildren = tran.GetComponentsInChildren<KUIButton>(true);
-				KUIButton[] array = componentsInChildren;
-				for (int i = 0; i < array.Length; i++)
+				foreach (KUIButton button in tran.GetComponentsInChildren<KUIButton>(true))
 				{
-					KUIButton button = array[i];
                     button.currentStatus = KUIButton.Status.Normal;
 				}
 			}

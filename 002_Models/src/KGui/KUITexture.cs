@@ -38,16 +38,16 @@ namespace KGui
 
 		private void BackGroundProcedure()
 		{
-			Vector2 a = new Vector2((float)Screen.width, (float)Screen.height);
-			Vector3 vector = this.camMain.ViewportToWorldPoint(new Vector3(0f, 0f, base.transform.position.z));
-			Vector3 vector2 = this.camMain.ViewportToWorldPoint(new Vector3(1f, 1f, base.transform.position.z));
+			Vector2 screenSize = new Vector2(Screen.width, Screen.height);
+			Vector3 viewMin = this.camMain.ViewportToWorldPoint(new Vector3(0f, 0f, base.transform.position.z));
+			Vector3 viewMax = this.camMain.ViewportToWorldPoint(new Vector3(1f, 1f, base.transform.position.z));
 			Vector3 localScale = base.transform.localScale;
-			localScale.x = vector2.x - vector.x;
-			localScale.y = vector2.y - vector.y;
+			localScale.x = viewMax.x - viewMin.x;
+			localScale.y = viewMax.y - viewMin.y;
 			// The screen-wide span is kept on the axis where the screen is proportionally larger
 			// than sizeRef, and the other axis follows sizeRef's aspect; a 2:1 screen against a
 			// 4:3 sizeRef keeps the width.
-			if (a.x / this.sizeRef.x > a.y / this.sizeRef.y)
+			if (screenSize.x / this.sizeRef.x > screenSize.y / this.sizeRef.y)
 			{
 				localScale.y = localScale.x * this.sizeRef.y / this.sizeRef.x;
 			}
@@ -71,24 +71,24 @@ namespace KGui
 			}
 			// sharedMaterial is read here, so scaling does not create a material instance.
 			Material sharedMaterial = this.renderer.sharedMaterial;
-			Vector3 vector = new Vector3((float)sharedMaterial.mainTexture.width * sharedMaterial.mainTextureScale.x, (float)sharedMaterial.mainTexture.height * sharedMaterial.mainTextureScale.y, base.transform.position.z);
-			float num = vector.x / vector.y;
-			Vector2 a = new Vector2((float)Screen.width, (float)Screen.height);
-			Vector3 vector2 = this.camMain.ScreenToWorldPoint(new Vector3(0f, 0f, base.transform.position.z));
+			Vector3 size = new Vector3(sharedMaterial.mainTexture.width * sharedMaterial.mainTextureScale.x, sharedMaterial.mainTexture.height * sharedMaterial.mainTextureScale.y, base.transform.position.z);
+			float aspect = size.x / size.y;
+			Vector2 screenSize = new Vector2(Screen.width, Screen.height);
+			Vector3 worldOrigin = this.camMain.ScreenToWorldPoint(new Vector3(0f, 0f, base.transform.position.z));
 			Vector3 localScale = base.transform.localScale;
 			if (Screen.orientation == ScreenOrientation.Portrait)
 			{
-				vector.x = a.x * vector.x / this.sizeRef.x;
-				vector.y = vector.x / num;
+				size.x = screenSize.x * size.x / this.sizeRef.x;
+				size.y = size.x / aspect;
 			}
 			else
 			{
-				vector.y = a.y * vector.y / this.sizeRef.y;
-				vector.x = vector.y * num;
+				size.y = screenSize.y * size.y / this.sizeRef.y;
+				size.x = size.y * aspect;
 			}
-			Vector3 vector3 = this.camMain.ScreenToWorldPoint(vector);
-			localScale.x = vector3.x - vector2.x;
-			localScale.y = vector3.y - vector2.y;
+			Vector3 worldCorner = this.camMain.ScreenToWorldPoint(size);
+			localScale.x = worldCorner.x - worldOrigin.x;
+			localScale.y = worldCorner.y - worldOrigin.y;
 			if (base.transform.parent)
 			{
 				localScale.x /= base.transform.parent.lossyScale.x;
