@@ -18,6 +18,6 @@ public class Find : MonoBehaviour {
 	public static KUIButton ButtonWithName(string objectName)
 	{
 		KUIButton[] buttons = AllTypeOf<KUIButton>();
-		return System.Array.Find<KUIButton>(buttons,t=>((UnityEngine.Object)t).name == objectName);
+		return System.Array.Find<KUIButton>(buttons,t=>t.name == objectName);
 	}
 }

@@ -224,9 +224,9 @@ public class NormalGameController : GameController {
 		ufoArray = list.ToArray();
 		list = null;
 	}
-	void RemoveUfo(Models.Ufo newUfo) {
+	void RemoveUfo(Models.Ufo ufo) {
 		var list = new List<Models.Ufo>(ufoArray);
-		list.Remove(newUfo);
+		list.Remove(ufo);
 		ufoArray = list.ToArray();
 		list = null;
 		
@@ -251,8 +251,7 @@ public class NormalGameController : GameController {
 			list.Sort((Models.Ufo x, Models.Ufo y) => {
 				return Vector3.Distance(human.transform.position, x.position).CompareTo(Vector3.Distance(human.transform.position, y.position));
 			});
-			var ufo = list[0];
-			return ufo;
+			return list[0];
 		}
 	}
 	
@@ -260,21 +259,21 @@ public class NormalGameController : GameController {
 		var human = Models.Human.Create(camera);
 		
 		var pos = camera.WorldToViewportPoint(human.transform.position);
-		var allUfo = new List<int>();
+		var freeSlots = new List<int>();
 		// Slots 1 to 9 stand for viewport x values 0.1 to 0.9; slots already taken by a human are
 		// removed so new humans spread out.
 		for (var i = 1; i <= 9; i++)
-			allUfo.Add(i);
+			freeSlots.Add(i);
 		foreach (var hu in humanArray) {
 			var p = camera.WorldToViewportPoint(hu.transform.position);
-			allUfo.Remove(Mathf.RoundToInt(p.x * 10));
+			freeSlots.Remove(Mathf.RoundToInt(p.x * 10));
 		}
 		
-		if (allUfo.Count == 0) {
+		if (freeSlots.Count == 0) {
 			// When all slots are taken, any x between 0.1 and 0.9 is used.
 			pos.x = UnityEngine.Random.Range(0.1f, 0.9f);
 		} else {
-			pos.x = (allUfo[UnityEngine.Random.Range(0, allUfo.Count)]/10.0f);
+			pos.x = (freeSlots[UnityEngine.Random.Range(0, freeSlots.Count)]/10.0f);
 		}
 		
 		
@@ -290,9 +289,9 @@ public class NormalGameController : GameController {
 		humanArray = list.ToArray();
 		list = null;
 	}
-	void RemoveHuman(Models.Human newHuman) {
+	void RemoveHuman(Models.Human human) {
 		var list = new List<Models.Human>(humanArray);
-		list.Remove(newHuman);
+		list.Remove(human);
 		humanArray = list.ToArray();
 		list = null;
 		// Losing a human costs one life, and life never goes below 0.
@@ -463,12 +462,12 @@ public class NormalGameController : GameController {
 				// The point is moved along a line through the touch at that tilt, so the holder
 				// crosses the touch point.
 				position.y = pos.y - (Mathf.Tan(angle * Mathf.Deg2Rad) * (pos.x - position.x)); //y = tan(a * Rand)*(x2 - x1)+ y2
-				var button = holdSkill.SetHolder(camera, 
+				var holdersRemain = holdSkill.SetHolder(camera, 
 				                                 camera.ScreenToWorldPoint(new Vector3(position.x, position.y, -camera.transform.position.z)), 
 				                                //neg to ignore z in position and rest in angle
 				                                 new Vector3(0, 0, angle));
 				// A return of 0 ends skill mode and goes back to playing after a delay.
-				if(button == 0) 
+				if(holdersRemain == 0) 
 					NormalIngameManager.instance.statusCurrent = IngameManager.Status.SkillingToPlay;
 				
 			}

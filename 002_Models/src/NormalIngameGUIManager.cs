@@ -659,8 +659,8 @@ public class NormalIngameGUIManager : IngameGUIManager
 			var tranHoldImage = ResourcesManager.Load<Transform>("Prefabs/GUI/IngameSkillingHoldImage");
 			// Placed 3 units in front of the camera and parented to the skilling overlay, so it is
 			// destroyed along with that overlay.
-			var tranSpark = Instantiate(tranHoldImage, camera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, 3)), Quaternion.Euler(new Vector3(0.0f, -180.0f, UnityEngine.Random.value * 360.0f))) as Transform;
-			tranSpark.parent = tranUsing[TranKey.IngameSkilling];
+			var tranHold = Instantiate(tranHoldImage, camera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, 3)), Quaternion.Euler(new Vector3(0.0f, -180.0f, UnityEngine.Random.value * 360.0f))) as Transform;
+			tranHold.parent = tranUsing[TranKey.IngameSkilling];
 		}
 	}
 	
@@ -697,16 +697,16 @@ public class NormalIngameGUIManager : IngameGUIManager
 	{
 		var worldPos = camera.ViewportToWorldPoint(new Vector3(pos.x, pos.y, -camera.transform.position.z / 2));
 		var targetPos = tranCoinCollected.position;
-		var random = camera.orthographicSize / 10;
+		var scatter = camera.orthographicSize / 10;
 		// Spawns about num^(2/3) stars, capped at 60, and each carries an equal share so the total
 		// equals num. Example: num 1000 gives 100, capped to 60 stars of about 16.67 each. Zero
 		// stars would give a zero divisor, so num should be at least 1.
-		var eachRound = Mathf.Min(Mathf.FloorToInt(Mathf.Pow(num, 2f/3f)), 60);
-		var amount = (float)num / (float)eachRound;
-		for (int i = 0; i < eachRound; i++) {
+		var starCount = Mathf.Min(Mathf.FloorToInt(Mathf.Pow(num, 2f/3f)), 60);
+		var amount = (float)num / starCount;
+		for (int i = 0; i < starCount; i++) {
 			var tempPos = worldPos;
-			tempPos.x += UnityEngine.Random.Range(-random, random);
-			tempPos.y += UnityEngine.Random.Range(-random, random);
+			tempPos.x += UnityEngine.Random.Range(-scatter, scatter);
+			tempPos.y += UnityEngine.Random.Range(-scatter, scatter);
 			StarGuiManager.AddStar(tempPos, targetPos, amount, this.CoinReachCoinCollected, this);
 			// One star about every 1/30 second, so a 60-star burst takes roughly two seconds.
 			yield return new WaitForSeconds (0.033333333333f);
@@ -761,15 +761,13 @@ public class NormalIngameGUIManager : IngameGUIManager
     	var scaleDiff = toScale - fromScale;
     	var posDiff = toLocPos - fromLocPos;
 		float time = 0.0f;
-    	float timePercent = time / 0.05f;
-    	float percent = timePercent;
+    	float percent = time / 0.05f;
     	while (time < 0.05f) {
 	    	tran.localScale = fromScale + scaleDiff * percent;
         	tran.localPosition = fromLocPos + posDiff * percent;
     		yield return new WaitForSeconds (0.016666666667f);
     		time += 0.016666666667f;
-	    	timePercent = time / 0.05f;
-	    	percent = timePercent;
+	    	percent = time / 0.05f;
     	}
     	tran.localScale = toScale;
         tran.localPosition = toLocPos;

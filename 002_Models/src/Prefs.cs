@@ -35,7 +35,7 @@ public class Prefs {
 	private static string DecryptData(string toDecrypt)
 	{
 		byte[] keyArray = UTF8Encoding.UTF8.GetBytes(KEY);
-		byte[] toEncryptArray = Convert.FromBase64String(toDecrypt);
+		byte[] toDecryptArray = Convert.FromBase64String(toDecrypt);
 
 		RijndaelManaged rDel = new RijndaelManaged();
 		rDel.Key = keyArray;
@@ -43,7 +43,7 @@ public class Prefs {
 		rDel.Padding = PaddingMode.PKCS7;
 
 		ICryptoTransform cTransform = rDel.CreateDecryptor();
-		byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+		byte[] resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
 
 		return UTF8Encoding.UTF8.GetString(resultArray);
 	}

@@ -119,7 +119,7 @@ public class ResourcesManager
     {
         bool ret = false;
 
-        TextAsset textAsset = ((UnityEngine.Object)Resources.Load(ResPathLoad + Application.loadedLevelName, typeof(TextAsset))) as TextAsset;
+        TextAsset textAsset = Resources.Load(ResPathLoad + Application.loadedLevelName, typeof(TextAsset)) as TextAsset;
         if (textAsset != null)
         {
             SceneResText resText = JsonInterface.DeserializeObject<SceneResText>(textAsset.text);
@@ -152,7 +152,7 @@ public class ResourcesManager
     /// </summary>
     public static void LoadSceneData(string sceneName, MonoBehaviour instance, Action<string, float> progress)
     {
-        TextAsset textAsset = ((UnityEngine.Object)Resources.Load(ResPathLoad + sceneName, typeof(TextAsset))) as TextAsset;
+        TextAsset textAsset = Resources.Load(ResPathLoad + sceneName, typeof(TextAsset)) as TextAsset;
         if (textAsset != null)
         {
             SceneResText resText = JsonInterface.DeserializeObject<SceneResText>(textAsset.text);
@@ -192,7 +192,7 @@ public class ResourcesManager
             {
                 // Progress is a fraction up to 1. For example, 4 paths report 0.25, 0.5, 0.75 and
                 // 1.
-                progress(res.name, ((float)(i + 1)) / ((float)text.paths.Length));
+                progress(res.name, (i + 1) / (float)text.paths.Length);
             }
         }
     }

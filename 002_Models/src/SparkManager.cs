@@ -27,8 +27,8 @@ public class SparkManager {
 		// is still showing.
 		Spark spark = sparkList.Find(obj => !obj.enable);
 		if (spark == null) {
-			Transform ingameCoinObj = ResourcesManager.Load<Transform>("Prefabs/GUI/Spark");
-			Transform transform = (UnityEngine.Object.Instantiate(ingameCoinObj) as Transform);
+			Transform sparkPrefab = ResourcesManager.Load<Transform>("Prefabs/GUI/Spark");
+			Transform transform = (UnityEngine.Object.Instantiate(sparkPrefab) as Transform);
 			Transform sprite = transform.Find("Skill");
 			// The material follows the basic attack level at creation time, so a pooled spark
 			// keeps its first level's material after the level changes.

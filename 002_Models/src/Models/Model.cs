@@ -93,9 +93,9 @@ namespace Models
 	{
 		public readonly float switchTime;
 		
-		public UfoSwitchEyeProperty(float _timeToEnd)
+		public UfoSwitchEyeProperty(float _switchTime)
 		{
-			switchTime = _timeToEnd;
+			switchTime = _switchTime;
 		}
 	}
 

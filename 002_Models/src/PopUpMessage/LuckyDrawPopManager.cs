@@ -72,8 +72,8 @@ namespace PopUpMessage
 			
 			// Only the extra part is added, rounded up; for example 25 coins at 1.5x adds
 			// ceil(12.5) = 13.
-			int atgrCoin = Mathf.CeilToInt(originalCoin * (multiple - 1));
-			CoinManager.Add(atgrCoin);
+			int extraCoin = Mathf.CeilToInt(originalCoin * (multiple - 1));
+			CoinManager.Add(extraCoin);
 			
 			// Closing the result window also closes this dialog.
 			LuckyDrawResultPopManager script = LuckyDrawResultPopManager.Create(camMain, multiple, tran => {

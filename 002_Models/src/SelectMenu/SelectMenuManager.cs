@@ -51,9 +51,7 @@ namespace SelectMenu
 		{
 			get
 			{
-				string value = "0";
-				value = textCoins[0].text;
-				return value;
+				return textCoins[0].text;
 			}
 			set
 			{
@@ -207,7 +205,7 @@ namespace SelectMenu
 								Plugins.GoogleAnalytics.GATracking.TrackEvent("Purchase", "Free Coin", "Free Coin", 1);
 
 								CoinManager.Add(amount);
-								coinText = ((int)CoinManager.Current()).ToString();
+								coinText = CoinManager.Current().ToString();
 							}
 
 							AdColony.OnAdAvailabilityChange = delegate ( bool available, string zone_id ) {
@@ -398,7 +396,7 @@ namespace SelectMenu
 
 			KUIButtonManager.DisableAllButton();
 			
-			if((int)page > (int)currPage)
+			if(page > currPage)
 			{
 				for(int i = (int)currPage ; i < (int)page ; i++)
 				{
@@ -1079,7 +1077,7 @@ namespace SelectMenu
 				RefreshMoreCoinUpDown();
 				KUIButtonManager.EnableAllButtonUnder(tranFrom);
 				EnableGlobelButton();
-				coinText = ((int)CoinManager.Current()).ToString();
+				coinText = CoinManager.Current().ToString();
 			}));
 
 			noticeGetMoreCoin.isVisible = false;

@@ -143,15 +143,13 @@ namespace Plugins.Scoreoid
 		
 		public static void SetBasicSkillLevel(int level) {
 			if(currentUser!=null) {
-				string key = KEY_BASIC_SKILL;
-				SetSkillLevel(level, key);
+				SetSkillLevel(level, KEY_BASIC_SKILL);
 			}
 		}
 		
 		public static void SetActiveSkillLevel(SkillGroup.Skill.Type type, int level) {
 			if(currentUser!=null) {
-				string key = type.ToString();
-				SetSkillLevel(level, key);
+				SetSkillLevel(level, type.ToString());
 			}
 		}
 		
