@@ -196,8 +196,7 @@ public class NormalGameController : GameController {
 		pos.y = 1;
 		ufo.transform.position = camera.ViewportToWorldPoint(pos);
 		
-		// The first UFO of each wave ending in 1 gets a finger hint, shown only when no other UFO
-		// is alive.
+		// A UFO created in a wave ending in 1 while no other UFO is alive gets a finger hint.
 		if (currentWave % 10 == 1 && ufoArray.Length == 0) {
 			var fingerObj = ResourcesManager.Load<Transform>("Prefabs/Ingame/Finger");
 			var finger = (UnityEngine.Object.Instantiate(fingerObj) as Transform);

@@ -652,8 +652,7 @@ public class NormalIngameGUIManager : IngameGUIManager
 	public void HoldSkillAtScreen (Vector2 pos)
 	{
 		var viewportPos = (Vector2)camera.ScreenToViewportPoint(pos);
-		// Touches in the bottom 11% of the viewport are ignored, presumably so taps on the skill
-		// bar do not fire.
+		// Touches in the bottom 11% of the viewport, below the ground line, are ignored.
 		if (viewportPos.x >= 0 && viewportPos.x <= 1
 			&& viewportPos.y >= 0.11f && viewportPos.y <= 1) {
 			var tranHoldImage = ResourcesManager.Load<Transform>("Prefabs/GUI/IngameSkillingHoldImage");

@@ -14,10 +14,10 @@ public class Scene
 	public Scene next;
 	public string name;
 	public Hashtable data;
+	public bool loading = true;
 	/// <summary>
 	/// shouldBack false makes Back skip this scene when walking history.
 	/// </summary>
-	public bool loading = true;
 	public bool shouldBack = true;
 
 	public Scene (string name)

@@ -49,8 +49,8 @@ public class SparkManager {
 		}
 		spark.enable = true;
 
-		// The coroutine and UpdateSparks both hide the spark after FIXED_TIME; whichever runs
-		// first wins, and the other finds it already disabled.
+		// The coroutine hides the spark after FIXED_TIME; UpdateSparks would do the same, but
+		// nothing calls it.
 		behaviour.StartCoroutine(SparkCountDown(spark));
 		AudioPlayer.PlaySFX(AudioPlayer.Clip.Hit, false);
 	}

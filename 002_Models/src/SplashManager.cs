@@ -22,8 +22,8 @@ public class SplashManager : MonoBehaviour
     // Delte key at PlayerPref. of user device
     private void DeleteKey()
     {
-        // Wipes all saved preferences when clearData is enabled; this must run before the user
-        // lookup and anything else that reads them.
+        // Wipes the saved keys that SaveKey.AllKeys lists when clearData is enabled; this must run
+        // before the user lookup and anything else that reads them.
         Prefs.DeleteAll();
         Prefs.Save();
     }

@@ -72,7 +72,8 @@ namespace KGui
 		
 		/// <summary>
 		/// With a null transform every registered visible button is enabled; otherwise all buttons
-		/// below it, registered or not and visible or not, are set to Normal.
+		/// at or below it, registered or not, are asked for Normal, which an invisible button
+		/// ignores.
 		/// </summary>
 		public static void EnableAllButtonUnder(Transform tran)
 		{

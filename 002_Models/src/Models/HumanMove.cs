@@ -38,7 +38,7 @@ namespace Models
 			Vector3 targetPos = sourcePos;
 			
 			// Yaw between 100 and 300 degrees counts as facing right; the move is 0.06 of the
-			// screen width per second.
+			// screen width per second before the Lerp below halves it.
 			if (transform.eulerAngles.y > 100 && transform.eulerAngles.y < 300) {
 				targetPos.x += 0.06f * Time.deltaTime;
 			} else {

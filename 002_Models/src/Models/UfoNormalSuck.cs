@@ -28,7 +28,7 @@ namespace Models
 			
 			Vector3 newPos = srcPos;
 			// Steps toward the target at ufo.speed per second in viewport units; the Lerp then
-			// halves the step.
+			// keeps 0.4 of the step.
 			newPos.x += (newPos.x > targetPos.x ? -1 : 1) * ufo.speed * Time.deltaTime;
 			
 			newPos = Vector3.Lerp (srcPos, newPos, 0.4f);
