@@ -119,7 +119,7 @@ namespace Models
 			float different = targetAngle - originalAngle;
 			for (int i = 1; i <= 3; i++)
 			{
-				yield return new WaitForSeconds(0.033333335f);
+				yield return new WaitForSeconds(1f / 30f);
 				this.transform.rotation = Quaternion.Euler(new Vector3(0f, originalAngle + (different * Mathf.Pow(((float)i) / 3f, 2f)), 0f));
 			}
 		}
