@@ -4,7 +4,7 @@ namespace Plugins.Ad {
 	public class UnityAdmob  {
 
 		#region Private Constants
-		private const string AP_UNIT_ID = "YOUR_ADMOB_UNIT_ID";
+		private const string AD_UNIT_ID = "YOUR_ADMOB_UNIT_ID";
 		#endregion
 
 		public enum AdmobOrientation{
@@ -26,7 +26,7 @@ namespace Plugins.Ad {
 		#region Public Methods
 
 		// Create the AdMob ad banner and start requesting ads.
-		public static void Init(string adUnitID = AP_UNIT_ID,  AdmobOrientation orientation = AdmobOrientation.AdmobOrientationPortrait, AdmobVerticalAlignment vertical = AdmobVerticalAlignment.AdmobVerticalAlignmentTop, AdmobHorizontalAlignment horizontal = AdmobHorizontalAlignment.AdmobHorizontalAlignmentCenter) {
+		public static void Init(string adUnitID = AD_UNIT_ID,  AdmobOrientation orientation = AdmobOrientation.AdmobOrientationPortrait, AdmobVerticalAlignment vertical = AdmobVerticalAlignment.AdmobVerticalAlignmentTop, AdmobHorizontalAlignment horizontal = AdmobHorizontalAlignment.AdmobHorizontalAlignmentCenter) {
 
 			#if UNITY_ANDROID && !UNITY_EDITOR
 			using (AndroidJavaClass jc = new AndroidJavaClass ("com.pelsalix.unityadmob.Main")) {

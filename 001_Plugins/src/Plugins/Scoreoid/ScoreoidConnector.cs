@@ -57,8 +57,7 @@ namespace Plugins.Scoreoid {
                 GameObject obj = new GameObject(OBJECT_NAME);
                 DontDestroyOnLoad(obj);
 
-                ScoreoidConnector component = obj.AddComponent<ScoreoidConnector>();
-                instance = component;
+                instance = obj.AddComponent<ScoreoidConnector>();
             }
 
             return instance;

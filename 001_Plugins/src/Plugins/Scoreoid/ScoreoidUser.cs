@@ -92,9 +92,9 @@ namespace Plugins.Scoreoid {
                         }                           
 
                         if (d == null) {
-                            Dictionary<string, ScoreoidUser>[] result1 = JsonInterface.DeserializeObject<Dictionary<string, ScoreoidUser>[]>(result);
+                            Dictionary<string, ScoreoidUser>[] players = JsonInterface.DeserializeObject<Dictionary<string, ScoreoidUser>[]>(result);
                             // Caching here lets later calls skip the network.
-                            currentUser = result1[0][KEY_PLAYER];
+                            currentUser = players[0][KEY_PLAYER];
                             getUserCallback(Error.NO_ERROR, currentUser);
                         }
                         else if (d.ContainsKey(ScoreoidConnector.KEY_ERROR)) {
